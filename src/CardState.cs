@@ -1,0 +1,7 @@
+public enum CardState
+{
+    Common,
+    Hover,
+    Pressed,
+    Drag
+}
