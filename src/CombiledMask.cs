@@ -71,7 +71,8 @@ public class CombiledMask : MonoBehaviour
             part = activeParts[i];
             bodyPart = tuples[i].y;
             var finalMask = tuples[i].x.finalMask;
-            part.ID = bodyPart.data.cell.ID;
+            part.ID = bodyPart.maskAnchor;
+            part.ID.y = bodyPart.mask.size.y - part.ID.y - 1;
             part.sprite = isLine ? bodyPart.mask.lineSprite : bodyPart.mask == finalMask ? finalMask.fullSprite : bodyPart.mask.lineSprite;
             part.spriteSize = bodyPart.mask.size;
             part.color = color;

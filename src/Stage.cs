@@ -17,6 +17,7 @@ public class Stage : MonoBehaviour
         EdgeColor_Common = edgeColor_common;
         EdgeColor_Hover = edgeColor_hover;
         EdgeColor_Drag = edgeColor_drag;
+        EdgeColor_Pressed = edgeColor_pressed;
         DraggingHeight = draggingHeight;
 
         actualSize = (Vector2)mapSize * unitSize;
@@ -151,6 +152,8 @@ public class Stage : MonoBehaviour
 
         draggingCard = card;
 
+        audioSource.PlayOneShot(paper_fetch[Random.Range(0, paper_fetch.Count)]);
+
         // Moved to the list end so it draws on top; orders are even numbers from 2, presumably
         // leaving a slot between cards.
         cards.Remove(card);
@@ -196,6 +199,8 @@ public class Stage : MonoBehaviour
         if (draggingCard != card) return;
 
         draggingCard = null;
+
+        audioSource.PlayOneShot(paper_drop[Random.Range(0, paper_drop.Count)]);
 
         // World position is turned into a grid index; the world origin lies at the map centre, so
         // mapSize/2 is added.
