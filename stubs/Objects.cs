@@ -82,7 +82,7 @@ namespace UnityEngine
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsPublic && !field.Attributes.HasFlag(FieldAttributes.NotSerialized) || field.IsDefined(typeof(SerializeField)))
+                    if (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute)) || field.IsDefined(typeof(SerializeField)))
                     {
                         var value = field.GetValue(source);
                         field.SetValue(copy, value is Object o && copies.TryGetValue(o, out var mapped) ? mapped : value);
