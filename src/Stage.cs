@@ -252,11 +252,11 @@ public class Stage : MonoBehaviour
 
         cardsToSpawn.Clear();
 
-        AnalyzeStageCells();
-
-        // Dragging resumes only after the analysis, which may call FinishDragging and turn it off
+        // Dragging resumes before the analysis, which may call FinishDragging and turn it off
         // again at once.
         enableDragging = true;
+
+        AnalyzeStageCells();
 
         yield return null;
     }

@@ -110,6 +110,18 @@ public class JobTests
     }
 
     [Fact]
+    public void DealtRewardsThatCloseABodyAreRevealedWithDraggingOff()
+    {
+        Game.Play(start, Game.Drag("SunRight(Clone)", 11, 14), Game.Drag("MoonLeft(Clone)", 20, 15), Game.Drag("MoonRight(Clone)", 25, 15), Game.Drag("RedMask(Clone)", 25, 15), "wait 6");
+
+        // The Moon's reward Lefts is dealt with its Sun half beside SunRight's.
+        var output = Game.More("button MaskFinishView ClickNext", "wait 3", "over SunLeft(Clone)", "down", "wait 0.5");
+
+        Assert.Contains("FinishTitle: Sun", output);
+        Assert.DoesNotContain("sound paper_fetch", output);
+    }
+
+    [Fact]
     public void BookShowsEachMaskByItsBestLevelAndTurnsRound()
     {
         Game.Play(start, Game.Drag("SunRight(Clone)", 11, 6), "wait 6", "button MaskFinishView ClickNext", "wait 3");
