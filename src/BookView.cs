@@ -54,9 +54,15 @@ public class BookView : MonoBehaviour
         StartCoroutine(MoveNextCoroutine(step));
     }
     public void Close() {
+        if(!canMoveNext) {
+            return;
+        }
         StartCoroutine(CloseCoroutine());
     }
     public void Open() {
+        if(!canMoveNext) {
+            return;
+        }
         StartCoroutine(OpenCoroutine());
     }
     private IEnumerator CloseCoroutine() {
