@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Random = UnityEngine.Random;
-using IEnum = System.Collections.IEnumerator;
-using RNG = UnityEngine.Random;
 
 [Serializable]
 public struct CardConstructor
