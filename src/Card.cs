@@ -409,8 +409,8 @@ public class CellLinePart {
     /// Endpoint on the unit cell's edge: the top edge point, x in -0.5..0.5, turned to the edge
     /// given.
     /// </summary>
-    public Vector2 A => (Vector2)Utils.RotateCW(new Vector2(0.5f * APosition, 0.5f), AEdgeIndex);
-    public Vector2 B => (Vector2)Utils.RotateCW(new Vector2(0.5f * BPosition, 0.5f), BEdgeIndex);
+    public Vector2 A => Utils.RotateCW(new Vector2(0.5f * APosition, 0.5f), AEdgeIndex);
+    public Vector2 B => Utils.RotateCW(new Vector2(0.5f * BPosition, 0.5f), BEdgeIndex);
     public CellLinePart GetRotatedLine(int rotation) {
         return new CellLinePart {
             AEdgeIndex = (AEdgeIndex + rotation) % 4,
