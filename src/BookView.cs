@@ -93,10 +93,10 @@ public class BookView : MonoBehaviour
         var save = maskSaves[currentIndex];
         var preset = save.mask;
         numberLabel.text = string.Format("{0}/{1}", currentIndex + 1, maskSaves.Count);
-        // Title shows from level 2 and inspiration from level 3, going by the enum's integer
-        // values.
-        titleLabel.text = (int)save.level > 1 ? preset.title : "???";
-        inspirationLabel.text = (int)save.level > 2 ? preset.inspiration : "????";
+        // Title shows from EyeMatched up and inspiration only at Complete, going by the enum's
+        // order.
+        titleLabel.text = save.level > StageBodyLevel.Available ? preset.title : "???";
+        inspirationLabel.text = save.level > StageBodyLevel.EyeMatched ? preset.inspiration : "????";
         sprite.sprite = save.level switch {
             StageBodyLevel.Rejected => defaultSprite,
             StageBodyLevel.Available => preset.lineSprite,
