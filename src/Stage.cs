@@ -277,7 +277,7 @@ public class Stage : MonoBehaviour
 
         for (var i = 0; i < mapSize.x; i++)
             for (var j = 0; j < mapSize.y; j++)
-                cells[i, j] = cell = new StageCell() { ID = new(i, j) };
+                cells[i, j] = new StageCell() { ID = new(i, j) };
     }
 
     private void OnDrawGizmos()
