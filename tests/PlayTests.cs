@@ -6,9 +6,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job, played from the start through the example's scene.
+/// One test for each thing a player does, played from the start through the example's scene.
 /// </summary>
-public class JobTests
+public class PlayTests
 {
     private const string start = "key Space\nwait 3.5";
 
